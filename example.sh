@@ -1,0 +1,13 @@
+#!/bin/bash
+# 例の起動：./example.sh Execute | EOSFile_Move <ExecType> | JFTFile_Move <ExecType> | JFTFileInfo
+# run/work（setting.ini）と run/Script、127.0.0.1 の共有フォルダを作り、Mono でジョブを実行する。
+set -e
+cd "$(dirname "$0")"
+export MONO_IOMAP=all LANG=ja_JP.SJIS DOTNET_CLI_UI_LANGUAGE=en PATH="$PWD/stubs:$PATH"
+lib=src/test_for_JCA/TRIAL.WELLATRA.ClassLibrary.EOSFileOutput
+bin=$lib/Example/bin/Debug/net48
+dotnet build -nologo -v q $lib/Example/Example.csproj >/dev/null
+mkdir -p /127.0.0.1/EOS/Output /127.0.0.1/EOS/Backup /127.0.0.1/JFT/Output /127.0.0.1/JFT/Send run/work
+cp $bin/setting.ini $bin/trialfileinfo.template run/work/
+rm -rf run/Script && cp -r $lib/Script run/Script
+cd run/work && mono ../../$bin/Example.exe "$@"
