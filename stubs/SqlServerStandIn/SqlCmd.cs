@@ -45,11 +45,11 @@ namespace SqlServerStandIn
 			{
 				foreach(string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
 				{
-					Match use = Regex.Match(batch, @"^\s*USE\s+\[?(\w+)\]?\s*;?\s*$", RegexOptions.IgnoreCase);
+					Match use = Regex.Match(batch, @"^(\s*--[^\n]*\n)*\s*USE\s+\[?(\w+)\]?\s*;?\s*$", RegexOptions.IgnoreCase);
 					if(use.Success)
 					{
 						connection.Close();
-						connection = Open(server, use.Groups[1].Value);
+						connection = Open(server, use.Groups[2].Value);
 						continue;
 					}
 					if(batch.Trim().Length == 0)

@@ -26,6 +26,18 @@ namespace SqlServerStandIn
 		{
 			return new StandInCommand();
 		}
+
+		public override DbDataAdapter CreateDataAdapter()
+		{
+			return new StandInDataAdapter();
+		}
+	}
+
+	/// <summary>
+	/// データアダプター（DbDataAdapter の Fill をそのまま使う）
+	/// </summary>
+	public sealed class StandInDataAdapter : DbDataAdapter
+	{
 	}
 
 	/// <summary>

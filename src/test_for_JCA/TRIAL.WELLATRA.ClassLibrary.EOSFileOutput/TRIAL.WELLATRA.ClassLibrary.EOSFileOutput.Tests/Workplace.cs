@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using SqlServerStandIn;
 using Xunit;
@@ -31,7 +32,7 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 		}
 
 		/// <summary>
-		/// 作業フォルダと空の共有フォルダを用意し、カレントディレクトリにする
+		/// 作業フォルダ、Script\、スキーマだけのデータベース、空の共有フォルダを用意し、カレントディレクトリにする
 		/// </summary>
 		public static void Prepare()
 		{
@@ -41,6 +42,12 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 			Directory.CreateDirectory(work);
 			foreach(string name in new string[]{"setting.ini", "trialfileinfo.template"})
 				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(work, name));
+			string script = Path.Combine(Top, "Script");
+			Directory.CreateDirectory(script);
+			foreach(string file in Directory.GetFiles(Path.Combine(Root, "src/test_for_JCA/TRIAL.WELLATRA.ClassLibrary.EOSFileOutput/Script")))
+				File.Copy(file, Path.Combine(script, Path.GetFileName(file)));
+			foreach(string database in new string[]{"dbOrder_TM", "TrialMaster_JCASV2", "WebEOS_EDISV"})
+				Sql(database, File.ReadAllText(Path.Combine(script, database + ".sql")));
 
 			foreach(string share in new string[]{"/127.0.0.1/EOS", "/127.0.0.1/JFT"})
 				if(Directory.Exists(share))
@@ -48,6 +55,31 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 			foreach(string share in new string[]{EOSOutput, EOSBackup, JFTOutput, JFTServer})
 				Directory.CreateDirectory(share);
 			Directory.SetCurrentDirectory(work);
+		}
+
+		/// <summary>
+		/// スタンドインのデータベースで T-SQL を実行する
+		/// </summary>
+		public static void Sql(string database, string script)
+		{
+			SqlCmd.Run(Path.Combine(Top, "Data"), database, script, TextWriter.Null);
+		}
+
+		/// <summary>
+		/// 作業フォルダの setting.ini の接続で問い合わせる
+		/// </summary>
+		public static DataTable Query(string database, string sql)
+		{
+			DBAccess objDBAccess = new DBAccess(new INIFile(Directory.GetCurrentDirectory(), "setting.ini"), database);
+			objDBAccess.Open();
+			try
+			{
+				return objDBAccess.ExecuteForDataTable(CommandType.Text, sql);
+			}
+			finally
+			{
+				objDBAccess.Close();
+			}
 		}
 
 		/// <summary>

@@ -28,7 +28,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 				";Password=" + Cryptographer.Decrypt(objINIFile.GetValue(section, "Password"));
 			objINIFile.Close();
 
-			DbProviderFactory factory = DbProviderFactories.GetFactory(provider);
+			factory = DbProviderFactories.GetFactory(provider);
 			connection = factory.CreateConnection();
 			connection.ConnectionString = connectionString;
 		}
@@ -67,16 +67,9 @@ namespace TRIAL.WELLATRA.ClassLibrary
 		public DataTable ExecuteForDataTable(CommandType commandType, string commandText)
 		{
 			DataTable dt = new DataTable();
-			DbCommand command = CreateCommand(commandType, commandText);
-			IDataReader reader = command.ExecuteReader();
-			try
-			{
-				dt.Load(reader);
-			}
-			finally
-			{
-				reader.Close();
-			}
+			DbDataAdapter adapter = factory.CreateDataAdapter();
+			adapter.SelectCommand = CreateCommand(commandType, commandText);
+			adapter.Fill(dt);
 			return dt;
 		}
 
@@ -143,6 +136,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 		#endregion
 
 		#region 変数宣言
+		private DbProviderFactory factory;
 		private DbConnection connection;
 		#endregion
 	}

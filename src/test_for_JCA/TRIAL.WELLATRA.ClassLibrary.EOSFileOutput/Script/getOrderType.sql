@@ -1,0 +1,2 @@
+-- 伝票の発注種別
+SELECT OrderType FROM trnOrderHeader WHERE SlipNO = @SlipNO
