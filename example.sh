@@ -13,5 +13,6 @@ cp $bin/setting.ini $bin/trialfileinfo.template run/work/
 rm -rf run/Script && cp -r $lib/Script run/Script
 if [ ! -d run/Data ]; then
 	for db in dbOrder_TM TrialMaster_JCASV2 WebEOS_EDISV; do sqlcmd -S run/Data -d $db -i run/Script/$db.sql; done
+	sqlcmd -S run/Data -i $lib/Example/SampleData.sql
 fi
 cd run/work && mono ../../$bin/Example.exe "$@"
