@@ -161,12 +161,6 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 			Assert.Equal("BHR BMR BER BHR BMR BER ", kinds);
 		}
 
-		private static string Pre(string destination, string fileId, string recordType, string encode)
-		{
-			return "Type=internal\r\nDestinationId0=" + destination + "\r\nFileId=" + fileId + "\r\nRecordType=" + recordType +
-				"\r\nAction=R\r\nPriority=0\r\nFormat=normal\r\nDirection=H\r\nDestinationType=K" + encode;
-		}
-
 		[Fact]
 		public void Execute_ControlFilesFollowEosType()
 		{
@@ -183,10 +177,10 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 
 			string time = Workplace.Names(Workplace.JFTOutput)[0].Substring(8);
 			string sjis = "\r\nEncode=SJIS\r\nConvertingEncode=Cp930";
-			Assert.Equal(Pre("T000001", "TFdht", "TXT", ""), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto001" + time + ".pre")));
-			Assert.Equal(Pre("J000002", "JFdht", "SNF", sjis), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto002" + time + ".pre")));
-			Assert.Equal(Pre("F000003", "FFdht", "TXT", ""), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto003" + time + ".pre")));
-			Assert.Equal(Pre("J000004", "JFdht", "SNF", sjis), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto004" + time + ".pre")));
+			Assert.Equal(Workplace.Pre("T000001", "TFdht", "TXT", ""), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto001" + time + ".pre")));
+			Assert.Equal(Workplace.Pre("J000002", "JFdht", "SNF", sjis), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto002" + time + ".pre")));
+			Assert.Equal(Workplace.Pre("F000003", "FFdht", "TXT", ""), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto003" + time + ".pre")));
+			Assert.Equal(Workplace.Pre("J000004", "JFdht", "SNF", sjis), File.ReadAllText(Path.Combine(Workplace.JFTOutput, "Fdhto004" + time + ".pre")));
 		}
 	}
 }

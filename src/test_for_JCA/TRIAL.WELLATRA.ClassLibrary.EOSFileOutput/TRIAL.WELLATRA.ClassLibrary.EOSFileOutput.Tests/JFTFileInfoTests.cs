@@ -19,8 +19,7 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 		private static void PutJFTFile(string name, string destination, string fileId)
 		{
 			Workplace.Put(Workplace.JFTOutput, name);
-			File.WriteAllText(Path.Combine(Workplace.JFTOutput, name + ".pre"),
-				"Type=internal\r\nDestinationId0=" + destination + "\r\nFileId=" + fileId + "\r\nRecordType=TXT\r\nAction=R\r\nPriority=0\r\nFormat=normal\r\nDirection=H\r\nDestinationType=K");
+			File.WriteAllText(Path.Combine(Workplace.JFTOutput, name + ".pre"), Workplace.Pre(destination, fileId, "TXT", ""));
 		}
 
 		[Fact]

@@ -83,6 +83,15 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 		}
 
 		/// <summary>
+		/// JFTControlFile_Output が書くコントロールファイル（.pre）の内容
+		/// </summary>
+		public static string Pre(string destination, string fileId, string recordType, string encode)
+		{
+			return "Type=internal\r\nDestinationId0=" + destination + "\r\nFileId=" + fileId + "\r\nRecordType=" + recordType +
+				"\r\nAction=R\r\nPriority=0\r\nFormat=normal\r\nDirection=H\r\nDestinationType=K" + encode;
+		}
+
+		/// <summary>
 		/// 共有フォルダにファイルを置く
 		/// </summary>
 		public static void Put(string folder, params string[] names)
