@@ -22,8 +22,8 @@ namespace TRIAL.WELLATRA.ClassLibrary.Tests
 			EOSFileOutput.EOSFile_Move(1);
 
 			string collect = Workplace.CollectDir(Workplace.EOSOutput);
-			Assert.Equal(new string[]{"Fdht2002", "Fdhto001", "Fdhto004.BAK", "_temp.txt", "x_old.txt", "済Fdht3003"}, Workplace.Names(collect));
-			Assert.Equal(new string[]{"Fdhto009", "_受信1.txt"}, Workplace.Names(Path.Combine(collect, "PRE")));
+			Assert.Equal(new string[]{"Fdht2002", "Fdhto001", "Fdhto004.BAK", "_temp.txt", "_受信1.txt", "x_old.txt", "済Fdht3003"}, Workplace.Names(collect));
+			Assert.Equal(new string[]{"Fdhto009"}, Workplace.Names(Path.Combine(collect, "PRE")));
 			Assert.Empty(Workplace.Names(Workplace.EOSOutput));
 			Assert.Equal(new string[]{"Fdht2002", "Fdhto001"}, Workplace.Names(Workplace.EOSBackup));
 		}

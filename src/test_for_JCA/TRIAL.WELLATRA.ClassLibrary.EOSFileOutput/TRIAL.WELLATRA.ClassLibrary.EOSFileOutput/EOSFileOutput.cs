@@ -1133,12 +1133,17 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			//手動の場合、受発注履歴画面の通知文書を「改めて通知」する際に使う受信ファイルもここから持ち出す必要がある
 			if(ExecType != 4)
 			{
+				string[] receiveFiles = Directory.GetFiles(EOSBakFilePath, @"_受信*.txt");
 				foreach(string file in Directory.GetFiles(EOSBakFilePath))
 				{
 					try
 					{
-						File.SetAttributes(file, FileAttributes.Normal);
-						File.Move(file, file.Replace(EOSBakFilePath.Trim(), fileCollectDir_PRE.Trim()));
+						//受信ファイルはここでは移動しない（後で取り込み先へ移動する）
+						if(Array.IndexOf(receiveFiles, file) == -1)
+						{
+							File.SetAttributes(file, FileAttributes.Normal);
+							File.Move(file, file.Replace(EOSBakFilePath.Trim(), fileCollectDir_PRE.Trim()));
+						}
 					}
 					catch{}
 				}
