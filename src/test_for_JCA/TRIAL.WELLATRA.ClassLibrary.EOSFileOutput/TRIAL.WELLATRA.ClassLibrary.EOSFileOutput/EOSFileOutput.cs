@@ -258,7 +258,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 					{
 						if(oldSlipNO != Convert.ToInt32(dr["伝票NO"]))					//前の伝票NOと比較
 						{
-							string slipNO = System.Convert.ToString(oldSlipNO);
+							string slipNO = Convert.ToString(oldSlipNO);
 							//コントロールレコード（BER）を発注ファイルに書き込む
 							if(recordCount != 0)
 							{
@@ -525,8 +525,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 								record.Append(' ', 36);										//予備5
 								break;
 							default://間接ＥＤＩの場合
-								int RowCount = dt.Rows.Count;
-								string slipNO = dt.Rows[RowCount-1]["伝票NO"].ToString();
+								string slipNO = dt.Rows[dt.Rows.Count-1]["伝票NO"].ToString();
 
 								sqlString = DBAccess.GetSQLString(Directory.GetParent(tempDir).FullName+@"\Script\getOrderType.sql");
 								sqlString = sqlString.Replace("@SlipNO", slipNO);
@@ -569,8 +568,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 						fileOut.Write(record.ToString()) ;
 						fileOut.Flush() ;
 						recordCount++;
-						string fileName2 = fileName.ToUpper();
-						if(fileName2.IndexOf("JFT")==-1 && fileOut.BaseStream.Position / 128 % 2 != 0)
+						if(fileName.ToUpper().IndexOf("JFT")==-1 && fileOut.BaseStream.Position / 128 % 2 != 0)
 						{
 							record.Remove(0, record.Length);
 							record.Append(' ', 128) ;
@@ -605,7 +603,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			DBAccess objDBAccess = new DBAccess(objINIFile, "dbOrder_TM");
 
 			objDBAccess.Open();
-			DataTable dt = objDBAccess.ExecuteForDataTable(CommandType.Text, sqlString);
+			objDBAccess.ExecuteForDataTable(CommandType.Text, sqlString);
 			objDBAccess.Close();
 		}
 
@@ -835,7 +833,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 		/// <param name="venderCD">ベンダーCD</param>
 		private static void JFTControlFile_Output(string fileName, int venderCD)
 		{
-			string tempDir = System.IO.Directory.GetCurrentDirectory();
+			string tempDir = Directory.GetCurrentDirectory();
 			string sqlGetInfo,eosFileType="",eosPreName="";
 
 			//■■■■■■「業者EOSタイプ」取得■■■■■
@@ -1333,8 +1331,8 @@ namespace TRIAL.WELLATRA.ClassLibrary
 				{
 					columns = Line.Split(new char[]{','});
 					VenderCD      = columns[0].Substring(1);
-					sTime         = columns[6].ToString().Trim();
-					ordFileCount  = columns[4].ToString().Trim();
+					sTime         = columns[6].Trim();
+					ordFileCount  = columns[4].Trim();
 
 					SQLString =	"INSERT INTO JFTFileHistoryInfo(VenderCD,STRYmdhms,FlSts) VALUES("+
 						ToSqlNumber(VenderCD)+",Convert(datetime,'"+
@@ -1367,7 +1365,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 		{
 			strName = strName.Replace("\r\n","");
 
-			int charLength = System.Text.Encoding.Default.GetByteCount(strName);
+			int charLength = Encoding.Default.GetByteCount(strName);
 
 			if(strName.Length != charLength)
 			{
