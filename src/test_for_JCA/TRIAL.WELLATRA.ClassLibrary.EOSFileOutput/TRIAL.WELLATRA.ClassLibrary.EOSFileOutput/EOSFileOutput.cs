@@ -43,7 +43,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			}
 
 			//発注ファイルを取得
-			OldEOSFile_GetOld(EOSBakFilePath, EOSFilePath);
+			OldEOSFile_Get(EOSBakFilePath, EOSFilePath);
 
 			//データベースに記載した、伝票単位の処理済み発注ファイル作成件数のファイル情報をDB登録
 			JFTFileInfo();
@@ -74,7 +74,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 		}
 
 		//既存EOSファイルを取得
-		private static void OldEOSFile_GetOld(string outDir,string inDir)
+		private static void OldEOSFile_Get(string outDir,string inDir)
 		{
 			//EOSファイルに同じ名前がないように、吸い上げるフォルダの中に同じ名前のファイルがあったら削除する
 			//既存EOSファイルを削除(F～～.*)
@@ -846,7 +846,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			DataTable dt = objDBAccess.ExecuteForDataTable(CommandType.Text, sqlGetInfo);
 			objDBAccess.Close();
 
-			string mchangeType = "";
+			string destinationIdPrefix = "";
 			string Encode = "";
 
 
@@ -857,25 +857,25 @@ namespace TRIAL.WELLATRA.ClassLibrary
 					case (1):
 						eosFileType = "TXT";
 						eosPreName = "TFdht";
-						mchangeType = "T";
+						destinationIdPrefix = "T";
 						Encode="";
 						break;
 					case(2):
 						eosFileType = "SNF";
 						eosPreName = "JFdht";
-						mchangeType = "J";
+						destinationIdPrefix = "J";
 						Encode="\r\nEncode=SJIS\r\nConvertingEncode=Cp930";
 						break;
 					case(3):
 						eosFileType = "TXT";
 						eosPreName = "FFdht";
-						mchangeType = "F";
+						destinationIdPrefix = "F";
 						Encode="";
 						break;
 					default:
 						eosFileType = "SNF";
 						eosPreName = "JFdht";
-						mchangeType = "J";
+						destinationIdPrefix = "J";
 						Encode="\r\nEncode=SJIS\r\nConvertingEncode=Cp930";
 						break;
 				}
@@ -884,7 +884,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			{
 				eosFileType = "SNF";
 				eosPreName = "JFdht";
-				mchangeType = "J";
+				destinationIdPrefix = "J";
 				Encode="\r\nEncode=SJIS\r\nConvertingEncode=Cp930";
 			}
 				
@@ -905,7 +905,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 				record.Append("Type=internal");
 				record.Append("\r\n");
 				record.Append("DestinationId0=");
-				record.Append(mchangeType);
+				record.Append(destinationIdPrefix);
 				record.Append(String.Format("{0:000000}", venderCD));
 				record.Append("\r\n");
 				record.Append("FileId=");
@@ -1007,8 +1007,8 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			//■■■■■■ファイルのパス取得■■■■■■
 			string JFTBakFilePath = @"\\"+bakFileServerIP+@"\"+ objINIFile.GetValue("Backup_JFT", "FilePath");
 			string JFTFilePath    = @"\\"+origFileServerIP+@"\"+ objINIFile.GetValue("Output_JFT", "FilePath");
-			string yyFilePath     = JFTFilePath +@"\"+DateTime.Now.Date.ToString("dd");
-			string fileCollectDir = yyFilePath + @"\" + DateTime.Now.ToString("HHmmss");
+			string ddFilePath     = JFTFilePath +@"\"+DateTime.Now.Date.ToString("dd");
+			string fileCollectDir = ddFilePath + @"\" + DateTime.Now.ToString("HHmmss");
 
 			objINIFile.Close();
 			#endregion
@@ -1028,8 +1028,8 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			#endregion
 
 			//コピー先フォルダを作成
-			if(!Directory.Exists(yyFilePath))
-				Directory.CreateDirectory(yyFilePath);
+			if(!Directory.Exists(ddFilePath))
+				Directory.CreateDirectory(ddFilePath);
 
 			//同じフォルダをある場合、削除する
 			if(Directory.Exists(fileCollectDir))
@@ -1059,11 +1059,11 @@ namespace TRIAL.WELLATRA.ClassLibrary
 				{
 					File.SetAttributes(file, FileAttributes.Normal);
 					File.Copy(file, file.Replace(JFTFilePath.Trim(), JFTBakFilePath.Trim()));
-					string file2 = file.Replace(JFTFilePath.Trim(), JFTBakFilePath.Trim());
-					string file3 = file2.Replace(".pre", ".jcf");  
-					if(File.Exists(file3))
-						File.Delete(file3);
-					File.Move(file2, file3);
+					string copiedPreFile = file.Replace(JFTFilePath.Trim(), JFTBakFilePath.Trim());
+					string jcfFile = copiedPreFile.Replace(".pre", ".jcf");  
+					if(File.Exists(jcfFile))
+						File.Delete(jcfFile);
+					File.Move(copiedPreFile, jcfFile);
 				}
 				catch{}
 			}
@@ -1100,8 +1100,8 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			//■■■■■■ファイルのパス取得■■■■■
 			string EOSBakFilePath = @"\\"+fileServerIP+@"\"+ objINIFile.GetValue("Backup_EOS", "FilePath");
 			string EOSFilePath    = @"\\"+fileServerIP+@"\"+ objINIFile.GetValue("Output_EOS", "FilePath");
-			string yyFilePath = EOSFilePath +@"\"+DateTime.Now.Date.ToString("dd");
-			string fileCollectDir = yyFilePath + @"\" + DateTime.Now.ToString("HHmmss");
+			string ddFilePath = EOSFilePath +@"\"+DateTime.Now.Date.ToString("dd");
+			string fileCollectDir = ddFilePath + @"\" + DateTime.Now.ToString("HHmmss");
 			string fileCollectDir_PRE = fileCollectDir + @"\PRE";
 
 			objINIFile.Close();
@@ -1118,8 +1118,8 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			#endregion
 
 			//コピー先フォルダを作成
-			if(!Directory.Exists(yyFilePath))
-				Directory.CreateDirectory(yyFilePath);
+			if(!Directory.Exists(ddFilePath))
+				Directory.CreateDirectory(ddFilePath);
 			//同じフォルダをある場合、削除する
 			if(Directory.Exists(fileCollectDir))
 				Directory.Delete(fileCollectDir, true);
@@ -1251,7 +1251,7 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			string outputFile   = "";
 			string sTimeOld     = "";	//SlipStartTime
 			string[] columns;
-			DataSet swpDataSet;											//最終作成時間の取得に利用
+			DataSet timeDataSet;											//最終作成時間の取得に利用
 
 			INIFile objINIFile = new INIFile(Directory.GetCurrentDirectory(), "Setting.ini");
 			objINIFile.Open();
@@ -1271,8 +1271,8 @@ namespace TRIAL.WELLATRA.ClassLibrary
 			//最終作成時間を取得する
 			SQLString = "SELECT  convert(varchar(19), MST_JCA_STATUSUpdateTime,120)" +
 						"FROM mstControl";
-			swpDataSet = objDBAccess.ExecuteForDataSet(CommandType.Text, SQLString, "Time");
-			sTimeOld = swpDataSet.Tables["Time"].Rows[0][0].ToString().Trim();
+			timeDataSet = objDBAccess.ExecuteForDataSet(CommandType.Text, SQLString, "Time");
+			sTimeOld = timeDataSet.Tables["Time"].Rows[0][0].ToString().Trim();
 			sTimeOld =
 				sTimeOld.Substring(0, 4) +
 				sTimeOld.Substring(5, 2) +
